@@ -157,16 +157,16 @@ namespace DatabaseToCode
             command.Connection = connection;
             try
             {
-                using (var readler = command.ExecuteReader())
+                using (var reader = command.ExecuteReader())
                 {
-                    while (readler.Read())
+                    while (reader.Read())
                     {
                         // A key row whose table or column is not in the model, such as a view or a
                         // table filtered out earlier, throws KeyNotFoundException.
-                        s.Tables[(string)readler["TableName"]]
-                            .Columns[(string)readler["ColumnName"]].IsKey = true;
+                        s.Tables[(string)reader["TableName"]]
+                            .Columns[(string)reader["ColumnName"]].IsKey = true;
                     }
-                    readler.Close();
+                    reader.Close();
                 }
             }
             finally
@@ -209,24 +209,24 @@ namespace DatabaseToCode
             command.Connection = connection;
             try
             {
-                using (var readler = command.ExecuteReader())
+                using (var reader = command.ExecuteReader())
                 {
-                    while (readler.Read())
+                    while (reader.Read())
                     {
                         // Constraint names are dictionary keys, so a composite foreign key, which
                         // returns one row per column, throws on its second row.
-                        s.ForeignKeys.Add((string)readler["CONSTRAINT_NAME"], new ForeignKey()
+                        s.ForeignKeys.Add((string)reader["CONSTRAINT_NAME"], new ForeignKey()
                             {
-                                Name = (string)readler["CONSTRAINT_NAME"],
-                                Table = (string)readler["TABLE_NAME"],
-                                Column = (string)readler["COLUMN_NAME"],
-                                ConstraintTable = (string)readler["CONSTRAINT_TABLE_NAME"],
-                                ConstraintColumn = (string)readler["CONSTRAINT_COLUMN_NAME"],
-                                WillCascadeOnDelete = ((string)readler["DELETE_RULE"]).ToUpper().Equals("CASCADE"),
-                                HasOptional = ((string)readler["IS_NULLABLE"]).ToUpper().Equals("YES")
+                                Name = (string)reader["CONSTRAINT_NAME"],
+                                Table = (string)reader["TABLE_NAME"],
+                                Column = (string)reader["COLUMN_NAME"],
+                                ConstraintTable = (string)reader["CONSTRAINT_TABLE_NAME"],
+                                ConstraintColumn = (string)reader["CONSTRAINT_COLUMN_NAME"],
+                                WillCascadeOnDelete = ((string)reader["DELETE_RULE"]).ToUpper().Equals("CASCADE"),
+                                HasOptional = ((string)reader["IS_NULLABLE"]).ToUpper().Equals("YES")
                             });
                     }
-                    readler.Close();
+                    reader.Close();
                 }
             }
             finally
