@@ -49,11 +49,11 @@ namespace DatabaseToCode
         /// Keys come from the column names returned by the schema query, so a second row with the
         /// same table and column name throws on Add.
         /// </summary>
-        private static void AnalyzeColumns(DatabaseToCode.Schema.Schema s, DbProviderFactory factory, DbConnection connection)
+        private static void AnalyzeColumns(DatabaseToCode.Schema.Schema schema, DbProviderFactory factory, DbConnection connection)
         {
             var columns = connection.GetSchema("COLUMNS")
                 .AsEnumerable()
-                .Where(row => s.Tables.ContainsKey(row.Field<String>("TABLE_NAME")))
+                .Where(row => schema.Tables.ContainsKey(row.Field<String>("TABLE_NAME")))
                 .Select(row => new
                 {
                     TableName = row.Field<String>("TABLE_NAME"),
@@ -68,7 +68,7 @@ namespace DatabaseToCode
             // GetPrimaryKeyForView never sees null for those tables.
             columns.ToList().ForEach(c =>
             {
-                s.Tables[c.TableName]
+                schema.Tables[c.TableName]
                 .Columns.Add(c.ColumnName, new Column
                 {
                     Name = String.Format("[{0}]", c.ColumnName),
@@ -80,14 +80,14 @@ namespace DatabaseToCode
                 });
 
                 //Initialize PrimaryKeyName
-                s.Tables[c.TableName].PrimaryKeyName = string.Empty;
+                schema.Tables[c.TableName].PrimaryKeyName = string.Empty;
             });
 
             
             // Up to five rows are read per table only to get the DataColumn types and uniqueness
             // that the adapter reports; the row values are not used.
             var adapter = factory.CreateDataAdapter();
-            s.Tables.ToList().ForEach(kv =>
+            schema.Tables.ToList().ForEach(kv =>
             {
                 var command = factory.CreateCommand();
                 command.Connection = connection;
@@ -102,16 +102,16 @@ namespace DatabaseToCode
                 {
                     // A column name in the result that was not loaded from the COLUMNS schema
                     // throws KeyNotFoundException here.
-                    s.Tables[kv.Key].Columns[column.ColumnName].IsKey = column.Unique;
+                    schema.Tables[kv.Key].Columns[column.ColumnName].IsKey = column.Unique;
                     // With several unique columns only the last one stays here, and
                     // AnalyzePrimaryKeys later replaces this value for every table.
-                    if(column.Unique)s.Tables[kv.Key].PrimaryKeyName = column.ColumnName;
-                    s.Tables[kv.Key].Columns[column.ColumnName].ManagedType = column.DataType;
+                    if(column.Unique)schema.Tables[kv.Key].PrimaryKeyName = column.ColumnName;
+                    schema.Tables[kv.Key].Columns[column.ColumnName].ManagedType = column.DataType;
                 }
             });
         }
 
-        private static void AnalyzeTables(DatabaseToCode.Schema.Schema s, DbConnection connection)
+        private static void AnalyzeTables(DatabaseToCode.Schema.Schema schema, DbConnection connection)
         {
             // Anything whose TABLE_TYPE is not exactly "VIEW" is kept, and a duplicate TABLE_NAME
             // makes Add throw.
@@ -125,7 +125,7 @@ namespace DatabaseToCode
 
             tables.ToList().ForEach(r =>
             {
-                s.Tables.Add(r.TableName, new Table
+                schema.Tables.Add(r.TableName, new Table
                 {
                     Name = String.Format("[{0}]", r.TableName),
                     DisplayName = r.TableName
@@ -137,7 +137,7 @@ namespace DatabaseToCode
         /// Must run after AnalyzeColumns, because it indexes into the Columns dictionaries that
         /// step fills.
         /// </summary>
-        private static void AnalyzePrimaryKeys(DatabaseToCode.Schema.Schema s, DbConnection connection)
+        private static void AnalyzePrimaryKeys(DatabaseToCode.Schema.Schema schema, DbConnection connection)
         {
             var command = connection.CreateCommand();
             // The join matches on constraint name alone and there is no schema filter, so a name
@@ -163,7 +163,7 @@ namespace DatabaseToCode
                     {
                         // A key row whose table or column is not in the model, such as a view or a
                         // table filtered out earlier, throws KeyNotFoundException.
-                        s.Tables[(string)reader["TableName"]]
+                        schema.Tables[(string)reader["TableName"]]
                             .Columns[(string)reader["ColumnName"]].IsKey = true;
                     }
                     reader.Close();
@@ -176,14 +176,14 @@ namespace DatabaseToCode
 
             // Overwrites every table's PrimaryKeyName. Columns Id and Code give "Id,Code", and a
             // table with no key gives an empty string.
-            s.Tables.ToList().ForEach(t =>
+            schema.Tables.ToList().ForEach(t =>
             {
                 var f = String.Join(",", t.Value.Columns.Where(c => c.Value.IsKey).Select(c => c.Value.FieldName).ToList());
                 t.Value.PrimaryKeyName = f;
             });
         }
 
-        private static void AnalyzeForeignKeys(DatabaseToCode.Schema.Schema s, DbConnection connection)
+        private static void AnalyzeForeignKeys(DatabaseToCode.Schema.Schema schema, DbConnection connection)
         {
             var command = connection.CreateCommand();
             command.CommandText = @"select 
@@ -215,7 +215,7 @@ namespace DatabaseToCode
                     {
                         // Constraint names are dictionary keys, so a composite foreign key, which
                         // returns one row per column, throws on its second row.
-                        s.ForeignKeys.Add((string)reader["CONSTRAINT_NAME"], new ForeignKey()
+                        schema.ForeignKeys.Add((string)reader["CONSTRAINT_NAME"], new ForeignKey()
                             {
                                 Name = (string)reader["CONSTRAINT_NAME"],
                                 Table = (string)reader["TABLE_NAME"],
