@@ -95,7 +95,7 @@ namespace DatabaseToCode
                 // bracketed identifier.
                 command.CommandText = string.Format("SELECT TOP 5 * FROM [{0}] ", kv.Key.Replace("]", "]]"));
                 adapter.SelectCommand = command;
-                var table = new System.Data.DataTable();
+                var table = new DataTable();
                 adapter.Fill(table);
 
                 foreach (DataColumn column in table.Columns)
@@ -178,8 +178,7 @@ namespace DatabaseToCode
             // table with no key gives an empty string.
             schema.Tables.ToList().ForEach(t =>
             {
-                var f = String.Join(",", t.Value.Columns.Where(c => c.Value.IsKey).Select(c => c.Value.FieldName).ToList());
-                t.Value.PrimaryKeyName = f;
+                t.Value.PrimaryKeyName = String.Join(",", t.Value.Columns.Where(c => c.Value.IsKey).Select(c => c.Value.FieldName));
             });
         }
 
