@@ -31,13 +31,9 @@ namespace DatabaseToCode
                 connection.ConnectionString = ConnectionString;
                 connection.Open();
                 
-                /// Tables
                 AnalyzeTables(result, connection);
-                /// Columns
                 AnalyzeColumns(result, factory, connection);
-                /// Primary keys
                 AnalyzePrimaryKeys(result, connection);
-                /// Foreign keys
                 AnalyzeForeignKeys(result, connection);
                 connection.Close();
             }
